@@ -1,0 +1,142 @@
+using System;
+
+namespace StringFilter {
+
+    public class StringFilter {
+
+        /// <summary>
+        /// s picks a pair of delimiters; everything from an opening delimiter to the next closing
+        /// one is removed, e.g. "a (b) c" becomes "a  c". Any other s is masked case-insensitively
+        /// instead.
+        /// </summary>
+        public static string ExplicitFilter(bool keepIfError, string mystring, string s) {
+            string original = mystring, before = "", after = "";
+            bool otherMethod = false;
+            switch (s) {
+                case "<":
+                case ">":
+                    before = "<";
+                    after = ">";
+                    break;
+                case "{":
+                case "}":
+                    before = "{";
+                    after = "}";
+                    break;
+                case "[":
+                case "]":
+                    before = "[";
+                    after = "]";
+                    break;
+                case "(":
+                case ")":
+                    before = "(";
+                    after = ")";
+                    break;
+                case @"/*":
+                case @"*/":
+                    before = @"/*";
+                    after = @"*/";
+                    break;
+                case @"//":
+                    before = @"//";
+                    after = "\n";
+                    break;
+                case @"///":
+                    before = @"///";
+                    after = "\n";
+                    break;
+                default:
+                    otherMethod = true;
+                    before = "nothing";
+                    after = "nothing";
+                    break;
+            }
+
+            if (otherMethod) {
+                //we need to replace the string in question with non-alphanumeric characters.
+                string notCache = "";
+                string replacements = "!@#$%^&*";
+                // The mask is random symbols of the same length as s, e.g. "cat" becomes something
+                // like "#!&", so the length of the text is unchanged.
+                Random generator = new Random();
+                for (int i = 0; i < s.Length; i++) {
+                    notCache = notCache + replacements[generator.Next(replacements.Length)];
+                }
+                string lowerS = s.ToLower();
+                string templower = mystring.ToLower();
+                while (templower.IndexOf(lowerS) > -1) {
+                    mystring = mystring.Substring(0, templower.IndexOf(lowerS)) + notCache + mystring.Substring(templower.IndexOf(lowerS) + lowerS.Length);
+                    // The lowered copy gets the same replacement so indexes in it stay aligned
+                    // with mystring and the loop ends.
+                    templower = templower.Replace(lowerS, notCache);
+                }
+                return mystring;
+            } else {
+                try {
+                    int begin;
+                    while (mystring.IndexOf(before) != -1) {
+                        begin = mystring.IndexOf(before);
+                        // With an opening delimiter but no closing one, IndexOf(after) is -1,
+                        // Remove throws, and the catch returns the original or "" per keepIfError.
+                        mystring = mystring.Remove(begin, mystring.IndexOf(after) - begin + after.Length);
+                        if (mystring.IndexOf(after) < mystring.IndexOf(before)) {
+                            //if we found an out-of-whack closing tag, we are going to scrap our process all together, as it means there are multiple tags inside, e.g.:  you like <B>my <U> house</U>, and are
+                            mystring = mystring.Remove(begin, mystring.IndexOf(after) - after.Length);
+                        }
+                    }
+                } catch (Exception e) {
+                    if (keepIfError) {
+                        return original;
+                    } else {
+                        return "";
+                    }
+                }
+                return mystring;
+            }
+        }
+
+        /// <summary>
+        /// Filters are applied in the order given, each to the result of the previous one.
+        /// </summary>
+        public static string ExplicitFilter(bool keepIfError, string mystring, params string[] s) {
+            foreach (string removeme in s) {
+                mystring = ExplicitFilter(keepIfError, mystring, removeme);
+            }
+            return mystring;
+        }
+
+        public static string FilterComments(bool keepIfError, string mystring) {
+            mystring = ExplicitFilter(keepIfError, mystring, "//", "/*", "///");
+            return mystring;
+        }
+        public static string FilterMarkupTags(bool keepIfError, string mystring) {
+            mystring = ExplicitFilter(keepIfError, mystring, "<"); return mystring;
+        }
+        /// <summary>
+        /// Despite its name, this strips square brackets; FilterBrackets strips curly braces.
+        /// </summary>
+        public static string FilterBraces(bool keepIfError, string mystring) {
+            mystring = ExplicitFilter(keepIfError, mystring, "["); return mystring;
+        }
+        public static string FilterBrackets(bool keepIfError, string mystring) {
+            mystring = ExplicitFilter(keepIfError, mystring, "{"); return mystring;
+        }
+        public static string FilterParentheses(bool keepIfError, string mystring) {
+            mystring = ExplicitFilter(keepIfError, mystring, "("); return mystring;
+        }
+        /// <summary>
+        /// Matches oldValue in any case but inserts newValue as given.
+        /// </summary>
+        public static string ReplaceIgnoreCase(string mystring, string oldValue, string newValue) {
+            string templower = mystring.ToLower();
+            string lowerOld = oldValue.ToLower();
+            // If newValue contains oldValue, this loop never ends.
+            while (templower.IndexOf(lowerOld) > -1) {
+                mystring = mystring.Substring(0, templower.IndexOf(lowerOld)) + newValue + mystring.Substring(templower.IndexOf(lowerOld) + lowerOld.Length);
+                templower = templower.Substring(0, templower.IndexOf(lowerOld)) + newValue + templower.Substring(templower.IndexOf(lowerOld) + lowerOld.Length);
+            }
+            return mystring;
+        }
+    }
+}
