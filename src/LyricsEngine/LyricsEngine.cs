@@ -17,7 +17,7 @@ namespace LyricsEngine
             {
                 // The database always lives as lyrics.mdb in datapath, and is created from the
                 // embedded template on first use.
-                databasePath = datapath + "\\lyrics.mdb";
+                databasePath = System.IO.Path.Combine(datapath, "lyrics.mdb");
 
                 if (!System.IO.File.Exists(databasePath))
                 {
