@@ -67,9 +67,9 @@ namespace StringFilter {
                 string templower = mystring.ToLower();
                 while (templower.IndexOf(lowerS) > -1) {
                     mystring = mystring.Substring(0, templower.IndexOf(lowerS)) + notCache + mystring.Substring(templower.IndexOf(lowerS) + lowerS.Length);
-                    // The lowered copy gets the same replacement so indexes in it stay aligned
-                    // with mystring and the loop ends.
-                    templower = templower.Replace(lowerS, notCache);
+                    // The lowered copy gets the same single replacement so indexes in it stay
+                    // aligned with mystring and the next pass finds the next occurrence.
+                    templower = templower.Substring(0, templower.IndexOf(lowerS)) + notCache + templower.Substring(templower.IndexOf(lowerS) + lowerS.Length);
                 }
                 return mystring;
             } else {
