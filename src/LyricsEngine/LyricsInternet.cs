@@ -82,10 +82,9 @@ namespace LyricsEngine
                                 result = result.Replace("&quot;", "");
 
                                 result = StringFilter.StringFilter.FilterMarkupTags(true, result);
-                                // Removes runs of exactly three newlines, such as those left where
-                                // markup between breaks was stripped; longer runs lose three at a
-                                // time.
-                                result = result.Replace("\n\n\n", "");
+                                // Collapses three newlines in a row, such as those left where
+                                // markup between breaks was stripped, into one blank line.
+                                result = result.Replace("\n\n\n", "\n\n");
 
                                 // The credit is added to every result, so stored lyrics include it
                                 // too.
