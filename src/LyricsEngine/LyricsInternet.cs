@@ -35,6 +35,9 @@ namespace LyricsEngine
                 else
                 {
                     currentIndex = 0;
+                    // Cleared first, so a failed search leaves no earlier results for the catch to
+                    // walk.
+                    MSNResults = null;
                     MSNResults = MsnSearch.SearchString(MSNQuery(toFind, sites));
                 }
 
@@ -111,7 +114,7 @@ namespace LyricsEngine
             catch (Exception e)
             {
                 //check if this was a valid search result.  if not, try the next one.
-                if (currentIndex < (MSNResults.Count - 1))
+                if (MSNResults != null && currentIndex < (MSNResults.Count - 1))
                 {
                     return GetLyrics(toFind, sites, true);
                 }

@@ -19,13 +19,18 @@ namespace LyricsEngine.Tests
         // The stand-in web starts once, on a free port, as the proxy of every web request.
         static WebTests()
         {
+            int port = FreePort();
+            new LyricsWeb.LyricsWebServer(port, pages).Start();
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+        }
+
+        static int FreePort()
+        {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-
-            new LyricsWeb.LyricsWebServer(port, pages).Start();
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            return port;
         }
 
         public WebTests()
@@ -92,6 +97,21 @@ namespace LyricsEngine.Tests
 
             Assert.True(result.success);
             Assert.Null(result.lyrics);
+        }
+
+        [Fact]
+        public void AFailedSearchGivesNoLyrics()
+        {
+            IWebProxy web = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + FreePort());
+            try
+            {
+                Assert.Null(engine.GetLyrics(paperLanterns, true, false).lyrics);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = web;
+            }
         }
 
         [Fact]
