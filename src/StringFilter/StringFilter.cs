@@ -65,11 +65,16 @@ namespace StringFilter {
                 }
                 string lowerS = s.ToLower();
                 string templower = mystring.ToLower();
-                while (templower.IndexOf(lowerS) > -1) {
-                    mystring = mystring.Substring(0, templower.IndexOf(lowerS)) + notCache + mystring.Substring(templower.IndexOf(lowerS) + lowerS.Length);
+                // The search goes on after each mask, so a mask that happens to spell s is not
+                // masked again; an empty s matches nothing.
+                int start = 0;
+                while (lowerS != "" && templower.IndexOf(lowerS, start) > -1) {
+                    start = templower.IndexOf(lowerS, start);
+                    mystring = mystring.Substring(0, start) + notCache + mystring.Substring(start + lowerS.Length);
                     // The lowered copy gets the same single replacement so indexes in it stay
-                    // aligned with mystring and the next pass finds the next occurrence.
-                    templower = templower.Substring(0, templower.IndexOf(lowerS)) + notCache + templower.Substring(templower.IndexOf(lowerS) + lowerS.Length);
+                    // aligned with mystring.
+                    templower = templower.Substring(0, start) + notCache + templower.Substring(start + lowerS.Length);
+                    start += notCache.Length;
                 }
                 return mystring;
             } else {
@@ -131,10 +136,14 @@ namespace StringFilter {
         public static string ReplaceIgnoreCase(string mystring, string oldValue, string newValue) {
             string templower = mystring.ToLower();
             string lowerOld = oldValue.ToLower();
-            // If newValue contains oldValue, this loop never ends.
-            while (templower.IndexOf(lowerOld) > -1) {
-                mystring = mystring.Substring(0, templower.IndexOf(lowerOld)) + newValue + mystring.Substring(templower.IndexOf(lowerOld) + lowerOld.Length);
-                templower = templower.Substring(0, templower.IndexOf(lowerOld)) + newValue + templower.Substring(templower.IndexOf(lowerOld) + lowerOld.Length);
+            // The search goes on after each inserted newValue, so a newValue that contains oldValue
+            // is not replaced again; an empty oldValue matches nothing.
+            int start = 0;
+            while (lowerOld != "" && templower.IndexOf(lowerOld, start) > -1) {
+                start = templower.IndexOf(lowerOld, start);
+                mystring = mystring.Substring(0, start) + newValue + mystring.Substring(start + lowerOld.Length);
+                templower = templower.Substring(0, start) + newValue + templower.Substring(start + lowerOld.Length);
+                start += newValue.Length;
             }
             return mystring;
         }

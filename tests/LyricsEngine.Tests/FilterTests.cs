@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Xunit;
 using Filter = StringFilter.StringFilter;
 
@@ -38,6 +39,18 @@ namespace LyricsEngine.Tests
         public void ReplaceIgnoreCaseReplacesEveryOccurrence()
         {
             Assert.Equal("dog and dog and dog", Filter.ReplaceIgnoreCase("Cat and cat and CAT", "cat", "dog"));
+        }
+
+        [Fact]
+        public void ReplacingEndsWhenTheNewTextHoldsTheOldOrTheOldIsEmpty()
+        {
+            Task<string[]> replaced = Task.Run(() => new[] {
+                Filter.ReplaceIgnoreCase("Cat and cat", "cat", "cats"),
+                Filter.ReplaceIgnoreCase("cat", "", "x"),
+                Filter.ExplicitFilter(true, "cat", "") });
+
+            Assert.True(replaced.Wait(5000));
+            Assert.Equal(new[] { "cats and cats", "cat", "cat" }, replaced.Result);
         }
 
         [Fact]
