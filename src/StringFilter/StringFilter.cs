@@ -87,7 +87,9 @@ namespace StringFilter {
                         mystring = mystring.Remove(begin, mystring.IndexOf(after) - begin + after.Length);
                         if (mystring.IndexOf(after) < mystring.IndexOf(before)) {
                             //if we found an out-of-whack closing tag, we are going to scrap our process all together, as it means there are multiple tags inside, e.g.:  you like <B>my <U> house</U>, and are
-                            mystring = mystring.Remove(begin, mystring.IndexOf(after) - after.Length);
+                            // The text from begin through that closing tag is removed; with no closing
+                            // tag left, the count is negative and Remove throws.
+                            mystring = mystring.Remove(begin, mystring.IndexOf(after, begin) - begin).Remove(begin, after.Length);
                         }
                     }
                 } catch (Exception e) {

@@ -15,6 +15,7 @@ namespace LyricsEngine.Tests
             Assert.Equal("Song ", Filter.FilterParentheses(true, "Song (Live)"));
             Assert.Equal("x = 1; y = 2;  z", Filter.FilterComments(true, "x = 1; // note\ny = 2; /* c */ z"));
             Assert.Equal("a    f", Filter.ExplicitFilter(true, "a (b) [c] {d} <e>f", "(", "[", "{", "<"));
+            Assert.Equal("hello  z  w", Filter.FilterMarkupTags(true, "hello <b <i> y> z <u> w"));
         }
 
         [Fact]
