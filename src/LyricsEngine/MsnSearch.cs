@@ -38,6 +38,8 @@ namespace LyricsEngine
             StreamReader reader = new StreamReader(dataStream);
 
             string responseFromServer = reader.ReadToEnd();
+            reader.Close();
+            resp.Close();
 
             List<Uri> searchResults = new List<Uri>();
 
