@@ -10,9 +10,10 @@ namespace LyricsEngine
     {
         public static string GetLyrics(TrackData track, string dbPath)
         {
+            OleDbConnection conn = null;
+
             try
             {
-                OleDbConnection conn;
                 string lyrics = null;
 
                 conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + dbPath);
@@ -41,7 +42,12 @@ namespace LyricsEngine
             catch (Exception e)
             {
                 // Any failure, including a missing file or a null Lyrics column, returns null so
-                // the caller falls back to the web.
+                // the caller falls back to the web; the connection is closed, so that its reader
+                // does not keep the database locked.
+                if (conn != null)
+                {
+                    conn.Close();
+                }
                 return null;
             }
         }
@@ -176,10 +182,10 @@ namespace LyricsEngine
 
         public static void AddSites(ArrayList sites, string dbPath)
         {
+            OleDbConnection conn = null;
+
             try
             {
-                OleDbConnection conn;
-
                 conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + dbPath);
 
                 // One connection is kept open for all inserts; a failing insert stops the rest,
@@ -200,6 +206,10 @@ namespace LyricsEngine
             }
             catch (Exception e)
             {
+                if (conn != null)
+                {
+                    conn.Close();
+                }
             }
         }
 
