@@ -55,13 +55,13 @@ namespace StringFilter {
 
             if (otherMethod) {
                 //we need to replace the string in question with non-alphanumeric characters.
-                string notCache = "";
+                string mask = "";
                 string replacements = "!@#$%^&*";
                 // The mask is random symbols of the same length as s, e.g. "cat" becomes something
                 // like "#!&", so the length of the text is unchanged.
                 Random generator = new Random();
                 for (int i = 0; i < s.Length; i++) {
-                    notCache = notCache + replacements[generator.Next(replacements.Length)];
+                    mask = mask + replacements[generator.Next(replacements.Length)];
                 }
                 string lowerS = s.ToLower();
                 string templower = mystring.ToLower();
@@ -70,11 +70,11 @@ namespace StringFilter {
                 int start = 0;
                 while (lowerS != "" && templower.IndexOf(lowerS, start) > -1) {
                     start = templower.IndexOf(lowerS, start);
-                    mystring = mystring.Substring(0, start) + notCache + mystring.Substring(start + lowerS.Length);
+                    mystring = mystring.Substring(0, start) + mask + mystring.Substring(start + lowerS.Length);
                     // The lowered copy gets the same single replacement so indexes in it stay
                     // aligned with mystring.
-                    templower = templower.Substring(0, start) + notCache + templower.Substring(start + lowerS.Length);
-                    start += notCache.Length;
+                    templower = templower.Substring(0, start) + mask + templower.Substring(start + lowerS.Length);
+                    start += mask.Length;
                 }
                 return mystring;
             } else {
