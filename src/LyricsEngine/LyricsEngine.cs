@@ -71,21 +71,21 @@ namespace LyricsEngine
         {
             try
             {
-                string searchString = null;
+                string lyrics = null;
                 bool wasFromDb = true;
 
                 // A next-result request skips the database, since the stored lyrics are the ones
                 // being rejected.
                 if (useDB && !tryNextResult)
                 {
-                    searchString = LyricsDatabase.GetLyrics(track, databasePath);
+                    lyrics = LyricsDatabase.GetLyrics(track, databasePath);
                 }
 
-                if (searchString == null)
+                if (lyrics == null)
                 {
-                    searchString = internetSearch.GetLyrics(track, siteList, tryNextResult);
+                    lyrics = internetSearch.GetLyrics(track, siteList, tryNextResult);
                     
-                    if (searchString == null)
+                    if (lyrics == null)
                     {
                         // Retry only when filtering actually changed a field, so an unchanged
                         // track does not cost a second search.
@@ -94,20 +94,20 @@ namespace LyricsEngine
 
                         if (filteredTrack.artist != track.artist || filteredTrack.track != track.track || filteredTrack.album != track.album)
                         {
-                            searchString = internetSearch.GetLyrics(filteredTrack, siteList, tryNextResult);
+                            lyrics = internetSearch.GetLyrics(filteredTrack, siteList, tryNextResult);
                         }
                     }
 
-                    if (tryNextResult && searchString != null)
+                    if (tryNextResult && lyrics != null)
                     {
                         // The old stored entry is removed first so the new lyrics do not add a
                         // second row for the same track.
                         LyricsDatabase.DeleteLyrics(track, databasePath);
                     }
 
-                    if (searchString != null)
+                    if (lyrics != null)
                     {
-                        LyricsDatabase.AddLyrics(track, searchString, databasePath);
+                        LyricsDatabase.AddLyrics(track, lyrics, databasePath);
                     }
 
                     wasFromDb = false;
@@ -115,7 +115,7 @@ namespace LyricsEngine
 
                 // success is true even when no lyrics were found; callers must check lyrics for
                 // null.
-                return new EngineResult(new EngineQuery(track, useDB, tryNextResult, "", EngineQuery.QueryType.GetLyrics), searchString, true, wasFromDb);
+                return new EngineResult(new EngineQuery(track, useDB, tryNextResult, "", EngineQuery.QueryType.GetLyrics), lyrics, true, wasFromDb);
             }
             catch
             {
