@@ -89,8 +89,7 @@ namespace LyricsEngine
                     {
                         // Retry only when filtering actually changed a field, so an unchanged
                         // track does not cost a second search.
-                        TrackData filteredTrack = new TrackData(track.artist, track.track, track.album);
-                        filteredTrack = filteredTrack.FilterTrackData();
+                        TrackData filteredTrack = track.FilterTrackData();
 
                         if (filteredTrack.artist != track.artist || filteredTrack.track != track.track || filteredTrack.album != track.album)
                         {
