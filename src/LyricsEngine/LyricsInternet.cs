@@ -25,7 +25,7 @@ namespace LyricsEngine
         {
             try
             {
-                string result = null, bestResult = null;
+                string result = null, resultURL = null;
 
                 //if we should iterate to the next search result
                 if (tryNextResult)
@@ -43,18 +43,18 @@ namespace LyricsEngine
 
                 // currentIndex only grows while results remain, so this reads one result per call;
                 // an empty result list throws and is handled in the catch.
-                bestResult = MSNResults[currentIndex].ToString();
+                resultURL = MSNResults[currentIndex].ToString();
 
                 foreach (LyricsSite site in sites)
                 {
                     // A result is used only when its URL contains the host of a configured site,
                     // so results from other domains are passed over.
-                    if (bestResult.Contains(new Uri(site.URL).Host))
+                    if (resultURL.Contains(new Uri(site.URL).Host))
                     {
                         WebClient client = new WebClient();
                         Encoding ourencoding = new UTF8Encoding();
 
-                        byte[] resultArray = client.DownloadData(bestResult);
+                        byte[] resultArray = client.DownloadData(resultURL);
                         string entireString = ourencoding.GetString(resultArray);
 
                         entireString = entireString.Replace("\n", "");
