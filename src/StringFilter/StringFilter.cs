@@ -63,20 +63,8 @@ namespace StringFilter {
                 for (int i = 0; i < s.Length; i++) {
                     mask = mask + replacements[generator.Next(replacements.Length)];
                 }
-                string lowerS = s.ToLower();
-                string templower = mystring.ToLower();
-                // The search goes on after each mask, so a mask that happens to spell s is not
-                // masked again; an empty s matches nothing.
-                int start = 0;
-                while (lowerS != "" && templower.IndexOf(lowerS, start) > -1) {
-                    start = templower.IndexOf(lowerS, start);
-                    mystring = mystring.Substring(0, start) + mask + mystring.Substring(start + lowerS.Length);
-                    // The lowered copy gets the same single replacement so indexes in it stay
-                    // aligned with mystring.
-                    templower = templower.Substring(0, start) + mask + templower.Substring(start + lowerS.Length);
-                    start += mask.Length;
-                }
-                return mystring;
+                // Every occurrence, in any case, is masked as ReplaceIgnoreCase replaces it.
+                return ReplaceIgnoreCase(mystring, s, mask);
             } else {
                 try {
                     int begin;
